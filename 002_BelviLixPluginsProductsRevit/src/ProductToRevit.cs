@@ -265,7 +265,7 @@ namespace BelviLix.Plugins.Products.Revit
                 {
                     // Avoids a double underscore: "ABC_" becomes "ABC_0001", "ABC" becomes
                     // "ABC_0001".
-                    if (newRfaName.Substring(newRfaName.Length - 1) == "_")
+                    if (rfaName.Substring(rfaName.Length - 1) == "_")
                     {
                         // The suffix is built from the original rfaName each time, so earlier
                         // attempts don't accumulate; index 1 gives "0001".

@@ -1,6 +1,5 @@
 using Autodesk.Revit.UI;
 using BelviLix.Plugins.Models;
-using BelviLix.Plugins.Models.CustomerData;
 using System;
 using System.Drawing;
 using System.Reflection;
