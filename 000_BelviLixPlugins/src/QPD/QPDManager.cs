@@ -42,9 +42,11 @@ namespace BelviLix.Plugins.QPD
 
         public void CloseDB()
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(records);
-            database.Write(bytes, 0, bytes.Length);
-            database.Dispose();
+            // The records are serialized to a string, so they declare utf-16.
+            using (var writer = new StreamWriter(database, Encoding.Unicode))
+            {
+                writer.Write(records);
+            }
             airDevice.QpdMemoryStream = GetDatabaseStream(airDevice.QpdTempFileName);
         }
 
