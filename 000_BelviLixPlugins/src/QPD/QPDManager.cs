@@ -34,7 +34,7 @@ namespace BelviLix.Plugins.QPD
         /// <summary>Writes the records the device already has and gives the device back as the database holds it.</summary>
         public void CopyAirDeviceRecords(ref AirDevice airDevice)
         {
-            records = XmlSerializeUtils.SerializeObject(airDevice);
+            CreateAirDeviceRecords(airDevice);
             AirDevice stored = XmlSerializeUtils.DeserializeObject<AirDevice>(records);
             stored.QpdTempFileName = airDevice.QpdTempFileName;
             this.airDevice = airDevice = stored;
