@@ -77,6 +77,7 @@ namespace BelviLix.Plugins.Products.Revit
                         // The family transaction must be committed before placement, since placing
                         // instances needs the symbol to exist in the document.
                         transaction.Commit();
+                        transaction.Dispose();
 
                         // Place family instance on a created family
                         added = CreateFamilyInstance(ref statusMsg);
@@ -93,8 +94,19 @@ namespace BelviLix.Plugins.Products.Revit
                     // is false.
                     trg.Assimilate();
                 }
-                catch (Exception)
+                catch (Exception exc)
                 {
+                    // The creator's errors are already in statusMsg; any other exception gives its
+                    // own message.
+                    if (string.IsNullOrEmpty(statusMsg))
+                    {
+                        statusMsg = exc.Message;
+                    }
+
+                    // Disposing rolls back a family transaction that is still started, since the
+                    // group can't be rolled back around it.
+                    transaction.Dispose();
+
                     // Rolls back everything done inside the group, including an already committed
                     // family transaction.
                     trg.RollBack();

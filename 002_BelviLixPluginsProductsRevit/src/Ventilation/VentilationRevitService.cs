@@ -82,15 +82,17 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
                     }
                 }   
 
-                // Delete temporary database
-                DeleteTempDatabase(airDevice);
-
                 return airDevice.GetSelectedVariantProductCodeAll();
             }
             catch (Exception exc)
             {
                 string target = BelviLixLoaded ? "BelviLix" : "Revit"; 
                 MessageBox.Show($"Cannot insert device to {target} project." + Environment.NewLine + exc.Message, "Air device insert operation", MessageBoxButton.OK, MessageBoxImage.Stop);
+            }
+            finally
+            {
+                // Delete temporary database, after a failed insert too
+                DeleteTempDatabase(airDevice);
             }
 
             // Null tells the caller that nothing was inserted.
@@ -123,12 +125,18 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
                     = belviLixAccess.Api.ProductManagement.AddProductToDataset(airDevice.QpdMemoryStream, qpdProductClass, 
                                                                                airDevice.DeviceType, ref productId);
 
-                // Fail gives false and installation is silently skipped; NotSupported and unknown
-                // codes throw.
+                // Fail gives false, which cancels the insert; NotSupported and unknown codes throw.
                 if(VerifyBelviLixApiResult(result))
                 {
                     // Start product installation
-                    VerifyBelviLixApiResult(belviLixAccess.Api.ProductManagement.StartProductInstallation(qpdProductClass, productId));
+                    if(!VerifyBelviLixApiResult(belviLixAccess.Api.ProductManagement.StartProductInstallation(qpdProductClass, productId)))
+                    {
+                        throw new System.Exception("The action was canceled. BelviLix could not install the product.");
+                    }
+                }
+                else
+                {
+                    throw new System.Exception("The action was canceled. BelviLix could not add the product.");
                 }
             }   
             else
