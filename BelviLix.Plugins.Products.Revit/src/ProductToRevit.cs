@@ -291,13 +291,13 @@ namespace BelviLix.Plugins.Products.Revit
                     uniqueNameIndex++;
 
                     // Family names are compared case-insensitively.
-                    var result03 = from family in new FilteredElementCollector(this.uiDoc.Document).WherePasses(new ElementClassFilter(typeof(Family))).Cast<Family>()
+                    var result = from family in new FilteredElementCollector(this.uiDoc.Document).WherePasses(new ElementClassFilter(typeof(Family))).Cast<Family>()
                                    where family.Name.ToLower().Equals(newRfaName.ToLower())
                                    select family;
 
-                    if (null != result03 && result03.Count() > 0)
+                    if (null != result && result.Count() > 0)
                     {
-                        foreach (Family family in result03)
+                        foreach (Family family in result)
                         {
                             foreach (ElementId familySymbolId in family.GetFamilySymbolIds())
                             {

@@ -29,11 +29,11 @@ namespace BelviLix.Plugins.Products.Revit
             catch (Autodesk.Revit.Exceptions.ArgumentException)
             {
                 // Find already existing panel
-                foreach (var ribbonTab in application.GetRibbonPanels(Tab.AddIns))
+                foreach (var panel in application.GetRibbonPanels(Tab.AddIns))
                 {
-                    if (ribbonTab.Name.Equals(this.customerName))
+                    if (panel.Name.Equals(this.customerName))
                     {
-                        ribbonPanel = ribbonTab;
+                        ribbonPanel = panel;
                     }
                 }
             }
@@ -45,14 +45,14 @@ namespace BelviLix.Plugins.Products.Revit
         public void AddPluginButton(Assembly assembly, RibbonPanel panel, string commandName, string className, ImageSource largeImage = null, ImageSource image = null, string toolTip = null, string longDescription = null, ImageSource toolTipImage = null)
         {
 
-            PushButton btnInsertVentX = panel.AddItem(new PushButtonData(
+            PushButton pushButton = panel.AddItem(new PushButtonData(
                 commandName.Replace(" ", String.Empty), commandName, assembly.Location, className)) as PushButton;
 
-            btnInsertVentX.Image = image;
-            btnInsertVentX.LargeImage = largeImage;
-            btnInsertVentX.ToolTip = toolTip;
-            btnInsertVentX.LongDescription = longDescription;
-            btnInsertVentX.ToolTipImage = toolTipImage;
+            pushButton.Image = image;
+            pushButton.LargeImage = largeImage;
+            pushButton.ToolTip = toolTip;
+            pushButton.LongDescription = longDescription;
+            pushButton.ToolTipImage = toolTipImage;
         }
 
         public void AddPluginButton(Assembly assembly, SplitButton splitButton, string commandName, string className, ImageSource largeImage = null, ImageSource image = null, string toolTip = null, string longDescription = null, ImageSource toolTipImage = null)

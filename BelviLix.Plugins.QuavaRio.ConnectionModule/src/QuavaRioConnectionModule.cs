@@ -13,22 +13,22 @@ namespace BelviLix.Plugins.QuavaRio.ConnectionModule
     {
       try
       {
-        string p_identifier = string.Empty;
+        string platformIdentifier = string.Empty;
         if (platformId == "REVIT")
         {
           // Revit is passed to the selector as "MCREVIT", so the switch below sees "REVIT" here
           // but the web page gets the prefixed id.
-          p_identifier = "MC" + platformId;
+          platformIdentifier = "MC" + platformId;
         }
         else
         {
-          p_identifier = platformId;
+          platformIdentifier = platformId;
         }
-        BrinevanView asdDialog = new BrinevanView(p_identifier, pluginVersion, applicationName, CustomerData.CustomerSpecificData);
-        if (asdDialog.ShowDialog() == true)
+        BrinevanView brinevanView = new BrinevanView(platformIdentifier, pluginVersion, applicationName, CustomerData.CustomerSpecificData);
+        if (brinevanView.ShowDialog() == true)
         {
           //Build Air Device
-          AirDevice airDevice = XmlSerializeUtils.DeserializeObject<AirDevice>(asdDialog.BrinevanOutput);
+          AirDevice airDevice = XmlSerializeUtils.DeserializeObject<AirDevice>(brinevanView.BrinevanOutput);
 
             // This runs before the null check below, so a null result from deserialization throws
             // here and still lands in the catch that shows the message.
@@ -49,7 +49,7 @@ namespace BelviLix.Plugins.QuavaRio.ConnectionModule
             }
             //Get selected variant index
             int selectedIndex = airDevice.GetSelectedVariantIndex();
-            // This switches on the raw platformId, not p_identifier, so "MCREVIT" arrives only
+            // This switches on the raw platformId, not platformIdentifier, so "MCREVIT" arrives only
             // when the caller passes it directly.
             switch (platformId)
             {

@@ -43,10 +43,10 @@ namespace BelviLix.Plugins.Products.Revit.Ventilation
 
         public VentilationRevitService(UIControlledApplication revitUiApplication)
         {
-            var id = new McRevApiClient(mcRevitApiClientId);
+            var apiClient = new McRevApiClient(mcRevitApiClientId);
             // Registers with the add-on's API at startup; ApiAccess stays null when the add-on
             // isn't installed.
-            id.Initalize(revitUiApplication);
+            apiClient.Initalize(revitUiApplication);
         }
 
         public override string InsertAirDevice(AirDevice airDevice)
