@@ -122,7 +122,7 @@ namespace BelviLix.Plugins.Products.Revit
             string errMsgs = string.Empty;
             // Templates are looked up in a FamilyTemplates folder beside this assembly, not in
             // Revit's own template location.
-            string templatesDir = $@"{Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)}\{"FamilyTemplates"}";
+            string templatesDir = $@"{Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)}\FamilyTemplates";
 
             CFamilyCreator creator = new CFamilyCreator(app, uiDoc.Document, templatesDir);
 

@@ -60,7 +60,7 @@ namespace BelviLix.Plugins.QuavaRio.ConnectionModule
                 {
                   // A missing or non-string first argument fails here or leaves BrinevanOutput
                   // null, and the caller then gets that null.
-                  BrinevanOutput = (e.Arguments as object[])[0] as string;
+                  BrinevanOutput = e.Arguments[0] as string;
                   DialogResult = true;
                   Close();
                 }

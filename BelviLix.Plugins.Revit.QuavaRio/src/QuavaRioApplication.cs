@@ -49,11 +49,9 @@ namespace BelviLix.Plugins.Revit.QuavaRio
             
             RibbonPanel ribbonPanel = CreateRibbonPanel(application);
 
-            Assembly m_assem = Assembly.GetExecutingAssembly();
-
             // The class name string must match the full name of the InsertDevice command class or
             // the button cannot start it.
-            AddPluginButtonToPanel(m_assem, ribbonPanel, RevitCommandInsertDevice, "BelviLix.Plugins.Revit.QuavaRio.InsertDevice",
+            AddPluginButtonToPanel(Assembly.GetExecutingAssembly(), ribbonPanel, RevitCommandInsertDevice, "BelviLix.Plugins.Revit.QuavaRio.InsertDevice",
                 Resources.Insert_32, Resources.Insert_16, "Inserts a new Vent.X device", 
                 "Insert a new Vent.X air diffuser device to BelviLix project\r\nwith Vent.X selection tool.", Resources.customerLogoRibbon);
 
